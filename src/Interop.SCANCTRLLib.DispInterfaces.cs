@@ -3,13 +3,13 @@ namespace SCANCTRLLib {
 	using System.Runtime.InteropServices;
 	
 	/// <summary>
-	/// Dispatch-only COM interface: InterfaceType(2) means every call goes through IDispatch by
+	/// Dispatch-only COM interface: InterfaceIsIDispatch means every call goes through IDispatch by
 	/// DispId, so the numbers must match the control's type library; method order here does not
 	/// matter.
 	/// </summary>
 	[Guid("3FA71A06-4D49-4BD7-8F93-C74B769C2FB5")]
-	[TypeLibType(4112)]
-	[InterfaceType(2)]
+	[TypeLibType(TypeLibTypeFlags.FDispatchable | TypeLibTypeFlags.FHidden)]
+	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	[ComImport]
 	public interface _DScanCtrl {
 		/// <summary>
@@ -213,8 +213,8 @@ namespace SCANCTRLLib {
 	/// unchanged.
 	/// </summary>
 	[Guid("27F742CB-5180-4C78-B04D-D617E057347D")]
-	[TypeLibType(4096)]
-	[InterfaceType(2)]
+	[TypeLibType(TypeLibTypeFlags.FDispatchable)]
+	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	[ComImport]
 	public interface _DScanCtrlEvents {
 		[DispId(1)]

@@ -14,8 +14,8 @@ namespace SCANCTRLLib
     /// </summary>
     [ComImport, 
     Guid("F94AEF23-805A-4cfb-9224-D489B95E9EB2"), 
-    InterfaceType((short) 2), 
-    TypeLibType(0x1040), 
+    InterfaceType(ComInterfaceType.InterfaceIsIDispatch), 
+    TypeLibType(TypeLibTypeFlags.FDispatchable | TypeLibTypeFlags.FDual), 
     BestFitMapping(false, ThrowOnUnmappableChar=true)]
     public interface ScanCtrl : _DScanCtrl
     {
@@ -25,7 +25,7 @@ namespace SCANCTRLLib
     /// The ComSourceInterfaces string is a null-separated list that must end in a double null; it
     /// names the dispinterface the control fires events on.
     /// </summary>
-    [TypeLibType((short) 34), Guid("090457CB-DF21-41EB-84BB-39AAFC9E271A"), ClassInterface(ClassInterfaceType.None), ComSourceInterfaces("SCANCTRLLib._DScanCtrlEvents\0\0")]
+    [TypeLibType(TypeLibTypeFlags.FCanCreate | TypeLibTypeFlags.FControl), Guid("090457CB-DF21-41EB-84BB-39AAFC9E271A"), ClassInterface(ClassInterfaceType.None), ComSourceInterfaces("SCANCTRLLib._DScanCtrlEvents\0\0")]
     [ComImport]
 	public class ScanCtrlClass : _DScanCtrl, ScanCtrl, _DScanCtrlEvents_Event
     {
