@@ -209,7 +209,7 @@ namespace SCANCTRLLib
         private void Init()
         {
             IConnectionPoint ppCP = null;
-            Guid riid = new Guid(new byte[] { 0xcb, 0x42, 0xf7, 0x27, 0x80, 0x51, 120, 0x4c, 0xb0, 0x4d, 0xd6, 0x17, 0xe0, 0x57, 0x34, 0x7d });
+            Guid riid = typeof(_DScanCtrlEvents).GUID;
             // A failed lookup throws, leaving m_ConnectionPoint null so the next add tries Init
             // again.
             this.m_ConnectionPointContainer.FindConnectionPoint(ref riid, out ppCP);
