@@ -208,12 +208,10 @@ namespace SCANCTRLLib
         /// </summary>
         private void Init()
         {
-            IConnectionPoint ppCP = null;
             Guid riid = typeof(_DScanCtrlEvents).GUID;
             // A failed lookup throws, leaving m_ConnectionPoint null so the next add tries Init
             // again.
-            this.m_ConnectionPointContainer.FindConnectionPoint(ref riid, out ppCP);
-            this.m_ConnectionPoint = (IConnectionPoint) ppCP;
+            this.m_ConnectionPointContainer.FindConnectionPoint(ref riid, out this.m_ConnectionPoint);
             this.m_aEventSinkHelpers = new ArrayList();
         }
         public event _DScanCtrlEvents_ScanFinishedEventHandler ScanFinished
@@ -232,11 +230,9 @@ namespace SCANCTRLLib
                         this.Init();
                     }
                     _DScanCtrlEvents_SinkHelper helper = new _DScanCtrlEvents_SinkHelper();
-                    int pdwCookie = 0;
                     // Advise comes before the helper is stored; if it throws, nothing is added to
                     // the list and finally still releases the lock.
-                    this.m_ConnectionPoint.Advise(helper, out pdwCookie);
-                    helper.m_dwCookie = pdwCookie;
+                    this.m_ConnectionPoint.Advise(helper, out helper.m_dwCookie);
                     // Combining with null yields value itself, so each helper holds exactly one
                     // handler and one cookie. Adding the same handler twice makes two sinks, and
                     // the control then calls it twice.
