@@ -185,13 +185,13 @@ namespace SCANCTRLLib
             this.m_ScanFinishedDelegate = null;
         }
         
-        public void ScanFinished(string a)
+        public void ScanFinished(string filepath)
         {
             // A sink with no delegate drops the callback instead of throwing back into the
             // control.
             if (this.m_ScanFinishedDelegate != null)
             {
-                this.m_ScanFinishedDelegate(a);
+                this.m_ScanFinishedDelegate(filepath);
             }
         }
     }
